@@ -25,7 +25,7 @@ public class GPGDemo : MonoBehaviour {
 	// Show Leaderboard UI On Click Event
 	public void OnShowLeaderBoard()
 	{
-		PlayGamesPlatform.Instance.ShowLeaderboardUI ("YOUR_LEADERBOARD_ID");
+		PlayGamesPlatform.Instance.ShowLeaderboardUI (leaderboard);
 	}
 
 	// Score Adding to Leaderboard

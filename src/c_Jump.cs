@@ -220,6 +220,8 @@ public class c_jump : MonoBehaviour {
         gameObject.GetComponent<Animator>().SetBool("f_i", false);
         gameObject.GetComponent<Animator>().SetBool("r_i", false);
         GUI_script.ins.source.PlayOneShot(GUI_script.ins.s_die, 0.4f);
+        Invoke("grab", 0.4f);
+        Invoke("dieFunc", 0.7f);
     }
 
     void obsDieLazer()
@@ -230,6 +232,8 @@ public class c_jump : MonoBehaviour {
         gameObject.GetComponent<Animator>().SetBool("f_i", false);
         gameObject.GetComponent<Animator>().SetBool("r_i", false);
         GUI_script.ins.source.PlayOneShot(GUI_script.ins.s_die, 0.4f);
+        Invoke("grab", 0.4f);
+        Invoke("dieFunc", 0.7f);
     }
 
     //screenShot taking from C#
