@@ -176,7 +176,7 @@ namespace UnityEngine
         {
             foreach (var b in Engine.behaviours.ToList()) Engine.Send(b, "OnDisable");
             Engine.objects.Clear(); Engine.added.Clear(); Engine.behaviours.Clear();
-            Engine.started.Clear(); Engine.invokes.Clear(); Engine.tweens.Clear();
+            Engine.invokes.Clear(); Engine.tweens.Clear();
             loadedLevelName = name;
             loader(name);
         }
@@ -203,8 +203,9 @@ namespace UnityEngine
 
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
-            if (!string.IsNullOrEmpty(board)) boards[board] = score;
-            callback(!string.IsNullOrEmpty(board));
+            bool known = !string.IsNullOrEmpty(board);
+            if (known) boards[board] = score;
+            callback(known);
         }
     }
 
@@ -213,7 +214,6 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> added = new List<MonoBehaviour>(), behaviours = new List<MonoBehaviour>();
-        internal static readonly HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
         internal static readonly List<(double due, MonoBehaviour target, string method)> invokes = new List<(double, MonoBehaviour, string)>();
         internal static readonly List<DG.Tweening.Tweener> tweens = new List<DG.Tweening.Tweener>();
         internal static double now;
@@ -221,30 +221,25 @@ namespace UnityEngine
         public static IEnumerable<MonoBehaviour> Behaviours => behaviours.Concat(added);
 
         /// <summary>Calls a method by name, private ones too; an exception in it is logged, as Unity does.</summary>
-        public static bool Send(object target, string method, params object[] args)
+        public static void Send(object target, string method, params object[] args)
         {
             MethodInfo m = target.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-            if (m == null) return false;
-            try { m.Invoke(target, args); }
+            try { m?.Invoke(target, args); }
             catch (TargetInvocationException e) { Debug.LogError(e.InnerException.Message); }
-            return true;
         }
 
         public static void Frame(float seconds, bool tap = false)
         {
             Input.tap = tap;
-            foreach (var b in added.ToList())
+            var woken = added.ToList();
+            foreach (var b in woken)
             {
                 added.Remove(b);
                 behaviours.Add(b);
                 Send(b, "Awake");
                 Send(b, "OnEnable");
             }
-            foreach (var b in behaviours.Where(b => !started.Contains(b)).ToList())
-            {
-                started.Add(b);
-                Send(b, "Start");
-            }
+            foreach (var b in woken) Send(b, "Start");
             Time.deltaTime = seconds * Time.timeScale;
             now += Time.deltaTime;
             foreach (var i in invokes.Where(i => i.due <= now + 1e-4).OrderBy(i => i.due).ToList())
